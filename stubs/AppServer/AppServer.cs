@@ -28,7 +28,7 @@ namespace AppServer
         static void Main(string[] args)
         {
             ServiceHost host = Open(int.Parse(args[0]));
-            Console.WriteLine("AppServer listening on net.tcp://127.0.0.1:" + args[0] + "/IKGnCiapiWCF");
+            Console.WriteLine("AppServer listening on " + host.Description.Endpoints[0].Address);
             Console.In.ReadToEnd();
             host.Close();
         }
@@ -100,9 +100,9 @@ namespace AppServer
         {
             string name = pDataIN.Length > 0 ? pDataIN[0] as string : null;
             string password = pDataIN.Length > 1 ? pDataIN[1] as string : null;
-            pDataOUT = new object[0];
             if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(password))
             {
+                pDataOUT = new object[0];
                 pStError = "Login refused: user and password are required";
                 return 1;
             }
