@@ -61,7 +61,7 @@ namespace KGnCiapiBD
         /// <summary>
         /// Rebuilds the channel from the endpoint values saved by Set_Appserver and repeats the
         /// last login with the input saved by ProgramLogin. This lets a call that lost its session
-        /// retry once. A login result of 1 is raised as a COMException carrying the server's error
+        /// retry once. A login result of 1 is raised as a COMException carrying the login's error
         /// text.
         /// </summary>
         private void InicializaServer()
@@ -75,13 +75,17 @@ namespace KGnCiapiBD
 
         /// <summary>
         /// The two values are kept so that InicializaServer can rebuild the channel later without
-        /// the COM client supplying them again. Each call replaces the current channel with a new
-        /// one.
+        /// the COM client supplying them again. Each call aborts the current channel and replaces it
+        /// with a new one.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
+            if (this.com != null)
+            {
+                ((IClientChannel)this.com).Abort();
+            }
             com = new ServiceWrapper<IKGnCiapiWCF>(valueA, valueB).Channel;
             
         }
@@ -170,9 +174,8 @@ namespace KGnCiapiBD
             {
 
                 retVal = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
-                // Params is reset to an empty string on return. Any value that the service writes
-                // back into param is not copied back to the COM caller.
-                Params = "";
+                // The values that the service writes back into param are returned to the COM caller.
+                Params = param;
                 return retVal;
             }
             catch (FaultException e)
@@ -183,7 +186,7 @@ namespace KGnCiapiBD
             {
                 this.InicializaServer();
                 retVal = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
-                Params = "";
+                Params = param;
                 return retVal;
             }
 
@@ -191,7 +194,7 @@ namespace KGnCiapiBD
             {
                 this.InicializaServer();
                 retVal = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
-                Params = "";
+                Params = param;
                 return retVal;
             }
 
@@ -363,13 +366,13 @@ namespace KGnCiapiBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {

@@ -75,13 +75,13 @@ namespace KGnCiapiBD.Tests
             object ownerData = "od";
             object parameters = DBNull.Value;
             Assert.Equal("AS_GetRecords(\"dsp\", 5, 0, \"\", [\"\"], \"od\")" + Session, ciapi.AS_GetRecords("dsp", 5, out recsOut, 0, null, ref parameters, ref ownerData));
-            Assert.Equal("", parameters);
+            Assert.Equal(new object[] { "" }, parameters);
             parameters = 7;
             Assert.Equal("AS_GetRecords(\"dsp\", 5, 0, \"SELECT 1\", [7], \"od\")" + Session, ciapi.AS_GetRecords("dsp", 5, out recsOut, 0, "SELECT 1", ref parameters, ref ownerData));
             parameters = new object[] { "a", 2 };
             Assert.Equal("AS_GetRecords(\"dsp\", 5, 0, \"\", [\"a\", 2], \"od\")" + Session, ciapi.AS_GetRecords("dsp", 5, out recsOut, 0, "", ref parameters, ref ownerData));
             Assert.Equal(2, recsOut);
-            Assert.Equal("", parameters);
+            Assert.Equal(new object[] { "a", 2 }, parameters);
         }
 
         [Fact]
