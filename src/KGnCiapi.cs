@@ -15,7 +15,7 @@ namespace KGnCiapiBD
     [ComVisible(true), Guid("D3098659-6633-42C0-9801-2C314191AD6B")]
     public interface IKGnCiapi
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -44,8 +44,8 @@ namespace KGnCiapiBD
         Object g_data_in;
         Object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace KGnCiapiBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(this.g_valueA, this.g_valueB);
+            this.Set_Appserver(this.g_host, this.g_port);
             if (this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
             {
                 throw new COMException(this.g_Txterror);
@@ -78,15 +78,15 @@ namespace KGnCiapiBD
         /// the COM client supplying them again. Each call aborts the current channel and replaces it
         /// with a new one.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_host = host;
+            this.g_port = port;
             if (this.com != null)
             {
                 ((IClientChannel)this.com).Abort();
             }
-            com = new ServiceWrapper<IKGnCiapiWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKGnCiapiWCF>(host, port).Channel;
             
         }
         private void OnChannelFaulted(object sender, EventArgs e)
