@@ -158,7 +158,7 @@ namespace KGnCiapiBD
                 Params = "";
             }
             Object[] param;
-            if (Params is Object[] && !(Params is DBNull))
+            if (Params is Object[])
             {
                 param = (Object[])Params;
             }
@@ -502,8 +502,7 @@ namespace KGnCiapiBD
             try
             {
                 Object[] pDataIN2 = (Object[])pDataIN;
-                int retVal = this.com.GenerarRMT(pDataIN2);
-                return retVal;
+                return this.com.GenerarRMT(pDataIN2);
             }
             catch (FaultException e)
             {
