@@ -207,9 +207,9 @@ namespace KGnCiapiBD
         public object AS_DataRequest(string ProviderName, object Data)
         {
             Object[] param;
-            // Anything other than DBNull is cast directly to object[]. A scalar or a null
-            // therefore fails the cast before the try block and reaches COM as a .NET exception.
-            // DBNull is sent as { "" }.
+            // Anything other than DBNull is cast directly to object[]. A scalar therefore fails the
+            // cast before the try block and reaches COM as a .NET exception; a null passes the cast
+            // and is sent as null. DBNull is sent as { "" }.
             if (!(Data is DBNull))
             {
                 param = (Object[])Data;
